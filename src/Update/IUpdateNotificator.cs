@@ -1,0 +1,15 @@
+namespace Foundation.Update
+{
+    using System.Threading.Tasks;
+    using Foundation.Vpn.ServiceDiscovery;
+
+    public interface IUpdateNotificator
+    {
+        /// <summary>
+        /// Async pair for closing and showing the user's update notification.
+        /// </summary>
+        Task CloseNotification();
+
+        Task ShowNotification();
+    }
+}
