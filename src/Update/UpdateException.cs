@@ -13,6 +13,8 @@ namespace Foundation.Update
         /// </summary>
         public UpdateException(string message) : this(UpdateError.Unknown, message) { }
 
+        public UpdateException(UpdateError updaterError) : this(updaterError, string.Empty) { }
+
         public UpdateException(string message, Exception inner) : this(UpdateError.Unknown, message, inner) { }
          
         public UpdateException(UpdateError updaterError, string message) : this(updaterError, message, null) { }
