@@ -35,7 +35,7 @@ namespace Foundation.Update
         public async Task Configure_DownloadsANewerUpdateAndNotifies_ThenInstallsItOnTheNextStart()
         {
             var marker = Path.GetTempFileName();
-            using (var server = new InstallerServer(Encoding.ASCII.GetBytes($"#!/bin/sh\necho \"$1\" > '{marker}'\n")))
+            using (var server = new InstallerServer(Encoding.ASCII.GetBytes($"#!/bin/sh\necho \"$1\" > '{marker}'; exit 1\n")))
             {
                 var serviceDiscovery = new FixedServiceDiscovery { UpdateInfo = server.UpdateInfo(new Version(1000, 0)) };
                 var notificator = new ConsoleNotificator();

@@ -7,10 +7,12 @@ namespace Foundation.Update
     using System.Threading.Tasks;
     using Annotations;
     using Common.Data;
+    using NLog;
     using Vpn.ServiceDiscovery;
 
     internal sealed class UpdateConfigurator : IUpdateConfigurator, IDisposable
     {
+        private static readonly ILogger Log = LogManager.GetCurrentClassLogger();
         private readonly IDataContainer _dataContainer;
         private readonly IServiceDiscovery _serviceDiscovery;
         private readonly IEnumerable<IUpdateGuard> _updateGuards;
@@ -43,8 +45,15 @@ namespace Foundation.Update
 
             if (await _updater.IsUpdateReady())
             {
-                await _updater.RunUpdate();
-                return;
+                try
+                {
+                    await _updater.RunUpdate();
+                    return;
+                }
+                catch (UpdateException e)
+                {
+                    Log.Error(e, Strings.ErrorRunUpdate);
+                }
             }
 
             _updater.UpdateFileReady += (sender, args) => _updateNotificator.ShowNotification();
