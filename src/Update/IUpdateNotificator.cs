@@ -1,7 +1,6 @@
 namespace Foundation.Update
 {
     using System.Threading.Tasks;
-    using Foundation.Vpn.ServiceDiscovery;
 
     public interface IUpdateNotificator
     {
